@@ -7,11 +7,19 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
+    /// An abstract base test, which the harness must skip.
+    /// </summary>
+    public abstract class TestBase : ITest
+    {
+        public abstract bool test();
+    }
+
+    /// <summary>
     /// A test that always fails; the harness loads it from a copy of this assembly.
     /// </summary>
-    public class FailingTest : ITest
+    public class FailingTest : TestBase
     {
-        public bool test()
+        public override bool test()
         {
             return false;
         }
@@ -68,7 +76,7 @@ namespace Tests
             Assert.DoesNotContain("DemoTest1", output);
             string xml = File.ReadAllText(Path.Combine(work, "testData.xml"));
             Assert.Contains("<FailingTest>status - failed</FailingTest>", xml);
-            Assert.Contains(Path.Combine(work, "missing"), xml);
+            Assert.Contains("<error>Could not find a part of the path '" + Path.Combine(work, "missing"), xml);
         }
     }
 }

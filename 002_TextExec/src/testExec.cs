@@ -13,7 +13,7 @@ namespace TextExec
     using Paths = List<string>;
     /// <summary>
     /// Builds one XML report: a "path" element per folder, then one element per test with its pass
-    /// or fail status.
+    /// or fail status, and an "error" element if an exception stops the run.
     /// </summary>
     class TestExec
     {
@@ -46,7 +46,7 @@ namespace TextExec
         {
             XmlDocument doc = CreateTestDocument();
             // One exception anywhere stops all remaining folders, files and tests; results
-            // gathered so far are still returned and saved.
+            // gathered so far are still returned and saved, followed by the error.
             try
             {
                 XmlNode root = doc.DocumentElement;
@@ -68,9 +68,9 @@ namespace TextExec
                         Type[] types = asm.GetExportedTypes();
                         foreach (Type t in types)
                         {
-                            // Only exported concrete-or-abstract classes implementing ITest are
-                            // picked; CreateInstance needs a public parameterless constructor.
-                            if (t.IsClass && typeof(ITest).IsAssignableFrom(t))
+                            // Only exported concrete classes implementing ITest are picked;
+                            // CreateInstance needs a public parameterless constructor.
+                            if (t.IsClass && !t.IsAbstract && typeof(ITest).IsAssignableFrom(t))
                             {
                                 ITest dllObj = (ITest)Activator.CreateInstance(t);
                                 bool result = dllObj.test();
@@ -99,6 +99,9 @@ namespace TextExec
             catch (Exception ex)
             {
                 Console.Write("\n\n  {0}", ex.Message);
+                XmlNode error = doc.CreateElement("error");
+                error.AppendChild(doc.CreateTextNode(ex.Message));
+                doc.DocumentElement.AppendChild(error);
             }
             Console.Write("\n\n");
             return doc;
