@@ -79,14 +79,14 @@ namespace TextExec
                                     // The type's short name becomes the element name, so two test
                                     // classes with the same name in different namespaces give
                                     // duplicate, indistinguishable entries.
-                                    XmlNode child = doc.CreateElement(t.Name.ToString());
+                                    XmlNode child = doc.CreateElement(t.Name);
                                     child.AppendChild(doc.CreateTextNode("status - passed"));
                                     root.AppendChild(child);
                                     Console.Write("\n  test {0} passed", t.Name);
                                 }
                                 else
                                 {
-                                    XmlNode child = doc.CreateElement(t.Name.ToString());
+                                    XmlNode child = doc.CreateElement(t.Name);
                                     child.AppendChild(doc.CreateTextNode("status - failed"));
                                     root.AppendChild(child);
                                     Console.Write("\n  test {0} failed", t.Name);
