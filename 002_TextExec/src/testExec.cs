@@ -108,8 +108,8 @@ namespace TextExec
         }
         static void Main(string[] args)
         {
-            TestExec i = new TestExec();
-            XmlDocument doc = i.LoadAndExecute();
+            TestExec exec = new TestExec();
+            XmlDocument doc = exec.LoadAndExecute();
             Console.Write("\n  {0}", doc.OuterXml);
             // The report is written relative to the current working directory, replacing any
             // earlier file of that name.
